@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Facebook;
+using static VideoJeeter.VideoJeetLib;
+
+namespace VideojeetApp
+{
+    [ComVisibleAttribute(true)]
+    public partial class AccessTokenGetter : Form
+    {
+        private readonly string _appid;
+        private readonly string _appsecret;
+        public bool Result = false;
+        private Blog _blog;
+        public Dictionary<string, string> Pages;
+        public AccessTokenGetter(string appid, string appsecret, Blog blog)
+        {
+            InitializeComponent();
+            _blog = blog;
+            _appid = appid;
+            _appsecret = appsecret;
+        }
+
+        /// <summary>
+        /// Navigation starts only once the form has been shown.
+        /// </summary>
+        private void AccessTokenGetter_Shown(object sender, EventArgs e)
+        {
+            GetAccess();
+        }
+
+        private void GetAccess()
+        {
+            // Because response_type=token, the token comes back in the fragment of the
+            // login_success redirect rather than through a code exchange. The [appid] placeholder
+            // is replaced with _appid.
+            string url = ("https://www.facebook.com/dialog/oauth?client_id=[appid]&redirect_uri=https://www.facebook.com/connect/login_success.html&"+
+                "scope=publish_actions,publish_stream,manage_pages&response_type=token").Replace("[appid]", _appid);
+            content.Navigate(url);
+        }
+
+        private void content_Navigating(object sender, WebBrowserNavigatingEventArgs e)
+        {
+
+        }
+        /// <summary>
+        /// Takes the text after the first '=' and cuts it at the next '&amp;'. For example,
+        /// "access_token=abc&amp;expires_in=3600" gives "abc". With no '=', IndexOf returns -1 and
+        /// the whole string is returned.
+        /// </summary>
+        private string GetAccessTokenFromFragment(string urlfrag)
+        {
+            string access_token = urlfrag.Substring(urlfrag.IndexOf("=") + 1);
+            if (access_token.Contains("&"))
+            {
+                access_token = access_token.Substring(0, access_token.IndexOf("&"));
+            }
+            return access_token;
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Net.Sockets;
+using System.Net;
+using System.IO;
+
+namespace VideojeetApp
+{
+	public class Youtuber
+	{
+		public string GetWebPageData (string strURL)
+		{
+			// Create a request for the URL.
+
+			var request = (HttpWebRequest)WebRequest.Create (strURL);
+			request.Method = "GET";
+
+			// Get the response.
+
+			var response = (HttpWebResponse)request.GetResponse ();
+
+			// Get the stream containing content returned by the server.
+
+			var dataStream = response.GetResponseStream ();
+
+			// Open the stream using a StreamReader for easy access.
+
+			var reader = new StreamReader (dataStream);
+
+			// Read the content.
+
+			var responseFromServer = reader.ReadToEnd ().Trim ();
+
+			// Clean up the streams.
+
+			reader.Close ();
+
+			return responseFromServer;
+		}
+	}
+}

@@ -6,7 +6,6 @@ using Google.GData.YouTube;
 using RestSharp;
 using Newtonsoft.Json.Linq;
 using System.Dynamic;
-using Extensions;
 
 namespace ObroTro
 {

@@ -8,7 +8,6 @@ using RestSharp;
 using Google.YouTube;
 using Google.GData.YouTube;
 using Google.GData.Client;
-using Extensions;
 using Newtonsoft.Json;
 using System.Web;
 using Microsoft.CSharp.RuntimeBinder;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Google.GData.YouTube;
 using Google.GData.Client;
-using Google.GData.Extensions;
 using Google.YouTube;
 using RestSharp;
 using System.IO;

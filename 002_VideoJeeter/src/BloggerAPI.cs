@@ -158,7 +158,7 @@ namespace VideoJeeter
         /// "B", is saved, and the request sends "B". The request always carries acctoken, so an
         /// empty validation result sends an empty access_token.
         /// </summary>
-        public static JObject GetBloggerRequest(string endpoint, Dictionary<string, string> param, VideoJeetLib.Blog blog)
+        public static JObject GetBloggerRequest(string endpoint, Dictionary<string, string> param, VideoFenvarexLib.Blog blog)
         {
             string acctoken = GetValidAccessToken(blog.Access_Token, blog.Refresh_Token, blog.Success_Code);
             if (acctoken != blog.Access_Token && acctoken != "")
@@ -184,7 +184,7 @@ namespace VideoJeeter
         /// Write variant: a POST whose JSON body is jobj. Because the body slot is taken, the key,
         /// the token and every entry in param are forced into the query string.
         /// </summary>
-        public static JObject GetBloggerRequest(string endpoint, Dictionary<string, string> param, VideoJeetLib.Blog blog,JObject jobj)
+        public static JObject GetBloggerRequest(string endpoint, Dictionary<string, string> param, VideoFenvarexLib.Blog blog,JObject jobj)
         {
             string acctoken = GetValidAccessToken(blog.Access_Token, blog.Refresh_Token, blog.Success_Code);
             if (acctoken != blog.Access_Token && acctoken != "")
@@ -215,12 +215,12 @@ namespace VideoJeeter
         /// gets the tokens passed in, not any renewed one, so each blog can later validate and
         /// refresh its own token.
         /// </summary>
-        public static List<VideoJeetLib.Blog> GetBlogs(string refresh_token, string success_token, string access_token)
+        public static List<VideoFenvarexLib.Blog> GetBlogs(string refresh_token, string success_token, string access_token)
         {
             var param = new Dictionary<string, string>();
             param.Add("userId", "self");
             var req = GetBloggerRequest("users/self/blogs", param, refresh_token, success_token, access_token);
-            var lblogs = new List<VideoJeetLib.Blog>();
+            var lblogs = new List<VideoFenvarexLib.Blog>();
             // When the response has no "items", whether because the user has no blogs or because
             // it is an error reply, an empty list is returned.
             if(req["items"] != null && req["items"].Count() > 0)
@@ -229,7 +229,7 @@ namespace VideoJeeter
                 {
                     if((string)rec["status"] == "LIVE")
                     {
-                        var blog = new VideoJeetLib.Blog();
+                        var blog = new VideoFenvarexLib.Blog();
                         blog.Title = (string)rec["name"];
                         blog.Url = (string)rec["url"];
                         blog.BlogID = (string)rec["id"];

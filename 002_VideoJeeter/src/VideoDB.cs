@@ -11,8 +11,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
+using System.IO;
 using Functions;
-using VideoJeetLib;
+using static VideoJeeter.VideoFenvarexLib;
 
 namespace VideoJeeter
 {
@@ -833,6 +834,27 @@ namespace VideoJeeter
         }
 
         #region Upgrader
+
+        /// <summary>
+        /// Creates the version-1 database from the schema under DATA_PATH beside the program when
+        /// there is none at DB_CONNSTRING's place, then upgrades it to the current version.
+        /// </summary>
+        public static void CreateDB()
+        {
+            string dbfile = Globals.DB_CONNSTRING.Substring(Globals.DB_CONNSTRING.IndexOf("Data Source=") + "Data Source=".Length);
+            if (!File.Exists(dbfile))
+            {
+                Directory.CreateDirectory(dbfile.Substring(0, dbfile.LastIndexOf('\\')));
+                string schema = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + Globals.DATA_PATH + "videojeet.sql");
+                foreach (string qry in schema.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    if (qry.Trim().Length > 0)
+                        DBManager.ExecuteNonQuery(qry, null);
+                }
+            }
+
+            UpgradeDB();
+        }
 
         /// <summary>
         /// Gets the database version

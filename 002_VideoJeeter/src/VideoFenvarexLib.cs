@@ -17,9 +17,6 @@ using System.Windows.Forms;
 using Google.GData.Blogger;
 using System.Net;
 using Google.GData.Client;
-using Google.GData.Extensions;
-using Google.GData.Kinds;
-using System.Data.SqlClient;
 using System.Web.Script.Serialization;
 using System.IO;
 using System.Threading;
@@ -204,7 +201,9 @@ namespace VideoJeeter
         public enum PostState
         {
             Draft = 1,
-            Publish = 2
+            Publish = 2,
+            Continuous = 3,
+            Immediate = 4
         }
 
         /// <summary>

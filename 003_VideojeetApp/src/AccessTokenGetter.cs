@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Facebook;
-using static VideoJeeter.VideoJeetLib;
+using static VideoJeeter.VideoFenvarexLib;
 
 namespace VideojeetApp
 {

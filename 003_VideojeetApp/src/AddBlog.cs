@@ -5,7 +5,7 @@ using System.Net;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
-using static VideoJeeter.VideoJeetLib;
+using static VideoJeeter.VideoFenvarexLib;
 
 namespace VideojeetApp
 {
@@ -179,7 +179,7 @@ namespace VideojeetApp
             this.Cursor = Cursors.WaitCursor;
             try
             {
-                VideoJeeter.VideoJeetLib.TestWordpressBlog(url, emailid, password);
+                VideoJeeter.VideoFenvarexLib.TestWordpressBlog(url, emailid, password);
             }
             catch (Exception mbe)
             {
@@ -194,7 +194,7 @@ namespace VideojeetApp
 
             // save the blog into database
             VideoJeeter.VideoDB.SaveBlog(
-                new VideoJeeter.VideoJeetLib.Blog()
+                new VideoJeeter.VideoFenvarexLib.Blog()
                 {
                     LoginID = emailid,
                     Password = password,

@@ -3,7 +3,7 @@ using RestSharp;
 using System;
 using System.Collections.Generic;
 using VideoJeeter;
-using VideoJeeter.VideoJeetLib;
+using static VideoJeeter.VideoFenvarexLib;
 
 namespace VideojeetApp
 {

@@ -10,10 +10,10 @@ namespace VideojeetApp
     [System.Runtime.InteropServices.ComVisible(true)]
     public partial class ConnectTwitter : Form
     {
-        private VideoJeetLib.Blog Blog;
+        private VideoFenvarexLib.Blog Blog;
         private OAuthTokenResponse Token;
         public bool Result = false;
-        public ConnectTwitter(VideoJeetLib.Blog blog)
+        public ConnectTwitter(VideoFenvarexLib.Blog blog)
         {
             this.Blog = blog;
             InitializeComponent();

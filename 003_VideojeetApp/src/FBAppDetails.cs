@@ -9,7 +9,7 @@ namespace VideojeetApp
     [System.Runtime.InteropServices.ComVisible(true)]
     public partial class FBAppDetails : Form
     {
-        private  VideoJeetLib.Blog _blog;
+        private  VideoFenvarexLib.Blog _blog;
 
         private string pageMode = "";
 
@@ -23,7 +23,7 @@ namespace VideojeetApp
 
         System.Text.StringBuilder tmp = new System.Text.StringBuilder();
 
-       public FBAppDetails(VideoJeetLib.Blog blog)
+       public FBAppDetails(VideoFenvarexLib.Blog blog)
         {
             _blog = blog;
             InitializeComponent();

@@ -1,0 +1,4 @@
+CREATE TABLE blog (ID COUNTER PRIMARY KEY, blogurl Text(255), loginid Text(255), pword Text(255), title Text(255), lastUpdated DateTime, nextUpdateOn DateTime, maxPostCountDaily Long, autoupdate YesNo, poststate Text(50), pingSearch YesNo, postnote Memo, postgap Long, newPostFeedUrl Text(255), lastSearchOn DateTime, nextSearchOn DateTime, isdraft YesNo, type Text(50), twscreenname Text(255), twtoken Text(255), twtokensecret Text(255), twuserid Text(255), embedcode Memo, dontautosearch YesNo, fbaccesstoken Memo, fberror YesNo);
+CREATE TABLE keyword (ID COUNTER PRIMARY KEY, blogid Long, keyword Text(255));
+CREATE TABLE channel (ID COUNTER PRIMARY KEY, blogid Long, channelurl Text(255));
+CREATE TABLE video (ID COUNTER PRIMARY KEY, blogid Long, keywords Memo, categories Memo, description Memo, title Text(255), thumbnail Text(255), author Text(255), collectedOn DateTime, rating Long, posted YesNo, postedon DateTime, youtubecode Text(50), url Text(255));

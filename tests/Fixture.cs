@@ -25,6 +25,48 @@ namespace Tests
             return service.Value;
         }
 
+        public static string WordPressUrl
+        {
+            get { return service.Value.BaseUrl + "wordpress/myblog"; }
+        }
+
+        /// <summary>
+        /// The catalogue with accounts: the Google account writer@example.com (password "pw")
+        /// with a live Blogger blog 1001 and a deleted one, the WordPress blog "myblog" of editor
+        /// (password "secret", category News), the Twitter user guitarfan (id 42), the Facebook app
+        /// 555 (secret "appsecret") and the page 777 of the Facebook user fbuser, and the
+        /// program's own API keys.
+        /// </summary>
+        public static State World()
+        {
+            State state = Catalogue();
+            state.ApiKeys.Add(VideoJeeter.BloggerAPI.API_KEY);
+            state.BitlyKeys.Add("YOUR_BITLY_API_KEY");
+            state.GoogleAccounts.Add(new Account { Name = "writer@example.com", Password = "pw" });
+            state.BloggerBlogs.Add(new Blog { Id = "1001", Owner = "writer@example.com", Name = "Guitar Notes", Url = "http://guitarnotes.blogspot.com/" });
+            state.BloggerBlogs.Add(new Blog { Id = "1002", Owner = "writer@example.com", Name = "Gone", Url = "http://gone.blogspot.com/", Status = "DELETED" });
+            state.WordPressBlogs.Add(new Blog { Id = "myblog", Owner = "editor", Password = "secret", Name = "My Blog", Url = WordPressUrl, Categories = { "News" } });
+            state.TwitterAccounts.Add(new Account { Id = "42", Name = "guitarfan" });
+            state.FacebookApps.Add(new Account { Id = "555", Name = "Jeet App", Password = "appsecret" });
+            state.FacebookPages.Add(new FacebookPage { Id = "777", Name = "Guitar Page", Owner = "fbuser" });
+            return state;
+        }
+
+        /// <summary>
+        /// Waits for work the program queued on the thread pool.
+        /// </summary>
+        public static void Until(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (!done())
+            {
+                if (DateTime.Now > end)
+                    throw new TimeoutException();
+                System.Threading.Thread.Sleep(100);
+            }
+            System.Threading.Thread.Sleep(300);
+        }
+
         /// <summary>
         /// Sixty "guitar lesson" videos g01..g60 on the channel "teacher", the later ones newer and
         /// more viewed, and two piano videos: p1, older, more viewed and private, and p2.

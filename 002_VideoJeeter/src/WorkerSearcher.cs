@@ -156,8 +156,9 @@ namespace VideoJeeter
 
 
         /// <summary>
-        /// Expects { uploader, Blog }, fetches the uploader's feed through ParserTube, then moves
-        /// the blog's search dates the same way SearchYoutube does.
+        /// Expects { uploader, Blog }, fetches the uploader's feed through ParserTube, stores its
+        /// new videos through AddVideos, then moves the blog's search dates the same way
+        /// SearchYoutube does.
         /// </summary>
         public static void SearchChannels(object datain)
         {
@@ -167,6 +168,14 @@ namespace VideoJeeter
 
             ParserTube pt = new ParserTube();
             Feed<Video> videos = pt.GetUploaderVideos(keyword);
+            try
+            {
+                AddVideos(videos.Entries.Select(v => new ParserTube.VideoInfo() { VideoID = v.VideoId, Title = v.Title.Text, Description = v.Description, Keywords = v.Keywords }).ToList(), blog);
+            }
+            catch
+            {
+
+            }
 
             blog.LastSearchOn = DateTime.Now;
             VideoDB.ChangeBlogLastSearchDate(blog.ID, blog.LastSearchOn);

@@ -4,7 +4,9 @@
  * answers the paths the project and the library stand-ins call, computing each answer from its
  * own State, which a run or a test fills. Register() joins it in with WebRequest.RegisterPrefix:
  * a request for https://host/path goes to http://127.0.0.1:port/host/path, so the project's code
- * reaches it unchanged. Requests are answered one at a time on the service's own thread.
+ * reaches it unchanged. WordPress blogs are served at http://127.0.0.1:port/wordpress/name. Sign-in
+ * is a plain stand-in: it issues and checks tokens, nothing more. Requests are answered one at a
+ * time on the service's own thread.
  */
 using System;
 using System.Collections.Generic;
@@ -26,7 +28,8 @@ namespace Services
         private static readonly string[] Hosts =
         {
             "www.googleapis.com", "gdata.youtube.com", "www.youtube.com", "ads.youtube.com", "www.google.com",
-            "siteexplorer.search.yahoo.com"
+            "siteexplorer.search.yahoo.com", "accounts.google.com", "www.blogger.com", "blogsearch.google.com", "api.bitly.com",
+            "api.twitter.com", "graph.facebook.com"
         };
 
         private readonly HttpListener listener = new HttpListener();
@@ -106,8 +109,15 @@ namespace Services
                 case "gdata.youtube.com": return GData(call);
                 case "www.youtube.com": return YouTube(call);
                 case "ads.youtube.com": return KeywordTool(call);
-                case "www.google.com": return GoogleSearch(call);
+                case "www.google.com": return call.Path == "/accounts/ClientLogin" ? ClientLogin(call) : GoogleSearch(call);
                 case "siteexplorer.search.yahoo.com": return SiteExplorer(call);
+                case "accounts.google.com": return OAuthToken(call);
+                case "www.blogger.com": return BloggerFeed(call);
+                case "blogsearch.google.com": return Ping(call);
+                case "api.bitly.com": return Shorten(call);
+                case "api.twitter.com": return Twitter(call);
+                case "graph.facebook.com": return Graph(call);
+                case "wordpress": return WordPress(call);
             }
             return Reply.Error(404, "no such host");
         }
@@ -163,9 +173,9 @@ namespace Services
                 return new Reply { Type = "application/json", Body = JsonConvert.SerializeObject(data) };
             }
 
-            public static Reply Xml(XElement root)
+            public static Reply Xml(XElement root, string type = "application/atom+xml")
             {
-                return new Reply { Type = "application/atom+xml", Body = root.ToString() };
+                return new Reply { Type = type, Body = root.ToString() };
             }
 
             public static Reply Html(string html)

@@ -1,6 +1,6 @@
 /*
  * The services stand-in's video hosts: the YouTube Data API, the GData feeds, the YouTube results
- * page, the keyword tool, Google's results page and Yahoo's site explorer.
+ * and watch pages, the keyword tool, Google's results page and Yahoo's site explorer.
  */
 using System;
 using System.Collections.Generic;
@@ -25,7 +25,10 @@ namespace Services
             {
                 case "/youtube/v3/search": return ApiSearch(call);
                 case "/youtube/v3/videos": return ApiVideos(call);
+                case "/oauth2/v1/tokeninfo": return TokenInfo(call);
             }
+            if (call.Path.StartsWith("/blogger/v3/"))
+                return Blogger(call);
             return Reply.Error(404, "notFound");
         }
 
@@ -166,6 +169,10 @@ namespace Services
                 return Reply.Html(string.Concat(State.Search(call["search_query"]).Skip((page - 1) * RESULTS_PAGE_SIZE).Take(RESULTS_PAGE_SIZE)
                     .Select(v => "<div class=\"result-item *sr \"><h3><a href=\"/watch?v=" + v.Id + "\">" + WebUtility.HtmlEncode(v.Title) + "</a></h3></div>")));
             }
+            CatalogueVideo video = call.Path == "/watch" ? State.Videos.FirstOrDefault(v => v.Id == call["v"]) : null;
+            if (video != null)
+                return Reply.Html("<script>var ytplayer = {\"args\": {\"video_id\": \"" + video.Id + "\", \"keywords\": \""
+                    + WebUtility.HtmlEncode(string.Join(",", video.Tags)) + "\", \"title\": \"" + WebUtility.HtmlEncode(video.Title) + "\"}};</script>");
             return Reply.Error(404, "not found");
         }
 

@@ -45,7 +45,7 @@ namespace Tests
             state.GoogleAccounts.Add(new Account { Name = "writer@example.com", Password = "pw" });
             state.BloggerBlogs.Add(new Blog { Id = "1001", Owner = "writer@example.com", Name = "Guitar Notes", Url = "http://guitarnotes.blogspot.com/" });
             state.BloggerBlogs.Add(new Blog { Id = "1002", Owner = "writer@example.com", Name = "Gone", Url = "http://gone.blogspot.com/", Status = "DELETED" });
-            state.WordPressBlogs.Add(new Blog { Id = "myblog", Owner = "editor", Password = "secret", Name = "My Blog", Url = WordPressUrl, Categories = { "News" } });
+            state.WordPressBlogs.Add(new Blog { Id = "myblog", Owner = "editor", Password = "secret", Name = "My Blog", Categories = { "News" } });
             state.TwitterAccounts.Add(new Account { Id = "42", Name = "guitarfan" });
             state.FacebookApps.Add(new Account { Id = "555", Name = "Jeet App", Password = "appsecret" });
             state.FacebookPages.Add(new FacebookPage { Id = "777", Name = "Guitar Page", Owner = "fbuser" });

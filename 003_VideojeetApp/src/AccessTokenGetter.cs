@@ -46,6 +46,30 @@ namespace VideojeetApp
         {
 
         }
+
+        /// <summary>
+        /// The login ends on the login_success page with a short-lived token in the fragment. It is
+        /// exchanged for a long-lived one, kept on the blog, and each page the user manages goes
+        /// into Pages as its name and "page token||page id".
+        /// </summary>
+        private void content_Navigated(object sender, WebBrowserNavigatedEventArgs e)
+        {
+            if (!e.Url.AbsolutePath.EndsWith("/connect/login_success.html") || !e.Url.Fragment.Contains("access_token="))
+                return;
+
+            string shorttoken = GetAccessTokenFromFragment(e.Url.Fragment);
+            string longtoken = GetAccessTokenFromFragment(FBChap.GetLongTermToken(_appid, _appsecret, shorttoken));
+            _blog.FacebookAccessToken = longtoken;
+
+            Pages = new Dictionary<string, string>();
+            var accounts = (IDictionary<string, object>)new FacebookClient(longtoken).Get("me/accounts");
+            foreach (IDictionary<string, object> page in (object[])accounts["data"])
+            {
+                Pages[(string)page["name"]] = page["access_token"] + "||" + page["id"];
+            }
+            Result = true;
+            this.Close();
+        }
         /// <summary>
         /// Takes the text after the first '=' and cuts it at the next '&amp;'. For example,
         /// "access_token=abc&amp;expires_in=3600" gives "abc". With no '=', IndexOf returns -1 and

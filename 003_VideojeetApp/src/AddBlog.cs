@@ -208,7 +208,7 @@ namespace VideojeetApp
                     State = PostState.Immediate,
                     EmbedCode = "<iframe width='420' height='315' src='http://www.youtube.com/embed/[videocode]' frameborder='0' allowfullscreen></iframe>",
                 },false);
-            this.Result = false;
+            this.Result = true;
             this.Close();
         }
 

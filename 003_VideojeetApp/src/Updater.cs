@@ -22,7 +22,7 @@ namespace VideojeetApp
 		public void CheckUpdate ()
 		{
 			var startInfo = new ProcessStartInfo ();
-			startInfo.FileName = Globals.APP_UPDATER;		//Fetch the link and currentVersion by reading the file, so the auto updater can proceed with updating files
+			startInfo.FileName = Path.Combine (AppPath, Globals.APP_UPDATER);		//Fetch the link and currentVersion by reading the file, so the auto updater can proceed with updating files
 			CreateUpdateFile ();							//Create text file for file updater exe
 
 			Process.Start (startInfo);

@@ -154,7 +154,7 @@ namespace Services
                         Labels = ((List<object>)content["categories"]).Cast<string>().ToList(), Tags = ((string)content["mt_keywords"]).Split(',').ToList(),
                         Draft = !(bool)args[4]
                     };
-                    post.Url = blog.Url + "/?p=" + post.Id;
+                    post.Url = BaseUrl + "wordpress/" + blog.Id + "/?p=" + post.Id;
                     State.Posts.Add(post);
                     result = post.Id;
                     break;

@@ -181,6 +181,7 @@ namespace System.Data.OleDb
     {
         internal const int E_FAIL = -2147467259;
         private const int TABLE_NOT_FOUND = -2147217865;
+        private static readonly Regex SelectTop = new Regex(@"\bSELECT\s+TOP\s+(\d+)\s", RegexOptions.IgnoreCase);
 
         internal static T Run<T>(Func<T> action)
         {
@@ -203,8 +204,7 @@ namespace System.Data.OleDb
         {
             sql = Regex.Replace(sql, @"\bCOUNTER\s+PRIMARY\s+KEY\b", "INTEGER PRIMARY KEY AUTOINCREMENT", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bYesNo\b", "YesNo NOT NULL DEFAULT 0", RegexOptions.IgnoreCase);
-            for (Match top = Regex.Match(sql, @"\bSELECT\s+TOP\s+(\d+)\s", RegexOptions.IgnoreCase); top.Success;
-                 top = Regex.Match(sql, @"\bSELECT\s+TOP\s+(\d+)\s", RegexOptions.IgnoreCase))
+            for (Match top = SelectTop.Match(sql); top.Success; top = SelectTop.Match(sql))
             {
                 int end = top.Index + top.Length, depth = 0;
                 for (; end < sql.Length && depth >= 0; end++)

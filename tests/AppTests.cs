@@ -64,21 +64,29 @@ namespace Tests
         public void MainWindowListsSavesKeywordsPagesAndPostsVideos()
         {
             Blog blog = Db.SaveBlog(Online.WordPressUrl);
-            for (int n = 1; n <= 25; n++)
-                Db.SaveVideo(blog.ID, "g" + n.ToString("00"));
 
             using (MainWindow window = new MainWindow())
             {
                 window.Show();
                 Assert.Equal(new[] { blog.Title + " - " + blog.Url }, Find<ListBox>(window, "blogsList").Items.Cast<string>());
 
+                // A post after the window opened moved the schedule; saving keywords keeps it.
+                DateTime posted = new DateTime(2026, 12, 1, 10, 0, 0);
+                VideoDB.ChangeBlogLastUpdateDate(blog.ID, posted);
+                VideoDB.ChangeBlogNextUpdateDate(blog.ID, posted.AddHours(1));
                 Find<TextBox>(window, "keywordsBox").Lines = new[] { "guitar", "", " piano " };
                 Find<TextBox>(window, "channelsBox").Lines = new[] { "http://www.youtube.com/user/teacher" };
                 Find<Button>(window, "saveButton").PerformClick();
                 Assert.Equal(new[] { "guitar", "piano" }, VideoDB.GetBlogKeywords(blog.ID).OrderBy(k => k));
                 Assert.Equal(new[] { "http://www.youtube.com/user/teacher" }, VideoDB.GetBlogChannels(blog.ID));
+                Assert.Equal(posted, VideoDB.GetBlog(blog.ID).LastUpdatedOn);
+                Assert.Equal(posted.AddHours(1), VideoDB.GetBlog(blog.ID).NextUpdateOn);
 
                 ListView videos = Find<ListView>(window, "videosList");
+                Assert.Equal("Page 1 of 1, 0 unposted", Find<Label>(window, "pageLabel").Text);
+                for (int n = 1; n <= 25; n++)
+                    Db.SaveVideo(blog.ID, "g" + n.ToString("00"));
+                Find<Button>(window, "refreshButton").PerformClick();
                 Assert.Equal(VideoDB.PAGE_SIZE, videos.Items.Count);
                 Assert.Equal("Page 1 of 2, 25 unposted", Find<Label>(window, "pageLabel").Text);
                 Find<Button>(window, "nextButton").PerformClick();

@@ -92,7 +92,7 @@ namespace Tests
         {
             int Rank(string id)
             {
-                ParserTube parser = With(new Dictionary<string, object> { { "keyword", "guitar" }, { "videoid", id }, { "maxLimit", 10 } }, () => { });
+                ParserTube parser = With(new Dictionary<string, object> { { "keyword", "guitar lesson" }, { "videoid", id }, { "maxLimit", 10 } }, () => { });
                 parser.GetVideoRank();
                 return (int)parser.Result;
             }

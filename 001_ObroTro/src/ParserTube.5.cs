@@ -203,9 +203,6 @@ namespace ObroTro
 			int rank = 0;
 			#endregion
 			
-			// The keyword is encoded twice, first by HttpUtility and then by URLEncode, so
-			// characters such as spaces or '%' are escaped again in the query string.
-			keyword = Functions.Extensions.URLEncode(keyword);
 			string requestUrl = "http://gdata.youtube.com/feeds/api/videos?q=" + keyword;
 			
 			YouTubeRequestSettings settings = new YouTubeRequestSettings(APPLICATION_NAME, DEV);

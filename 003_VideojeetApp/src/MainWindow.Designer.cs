@@ -34,6 +34,7 @@ namespace VideojeetApp
             this.updateButton = new System.Windows.Forms.Button();
             this.previousButton = new System.Windows.Forms.Button();
             this.nextButton = new System.Windows.Forms.Button();
+            this.refreshButton = new System.Windows.Forms.Button();
             this.postButton = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
@@ -96,9 +97,9 @@ namespace VideojeetApp
             // 
             // pageLabel
             // 
-            this.pageLabel.Location = new System.Drawing.Point(352, 525);
+            this.pageLabel.Location = new System.Drawing.Point(433, 525);
             this.pageLabel.Name = "pageLabel";
-            this.pageLabel.Size = new System.Drawing.Size(250, 16);
+            this.pageLabel.Size = new System.Drawing.Size(173, 16);
             // 
             // addBlogButton
             // 
@@ -180,6 +181,14 @@ namespace VideojeetApp
             this.nextButton.Text = "Next";
             this.nextButton.Click += new System.EventHandler(this.nextButton_Click);
             // 
+            // refreshButton
+            // 
+            this.refreshButton.Location = new System.Drawing.Point(352, 520);
+            this.refreshButton.Name = "refreshButton";
+            this.refreshButton.Size = new System.Drawing.Size(75, 23);
+            this.refreshButton.Text = "Refresh";
+            this.refreshButton.Click += new System.EventHandler(this.refreshButton_Click);
+            // 
             // postButton
             // 
             this.postButton.Location = new System.Drawing.Point(612, 520);
@@ -210,6 +219,7 @@ namespace VideojeetApp
             this.Controls.Add(this.updateButton);
             this.Controls.Add(this.previousButton);
             this.Controls.Add(this.nextButton);
+            this.Controls.Add(this.refreshButton);
             this.Controls.Add(this.postButton);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
             this.MaximizeBox = false;
@@ -240,6 +250,7 @@ namespace VideojeetApp
         private System.Windows.Forms.Button updateButton;
         private System.Windows.Forms.Button previousButton;
         private System.Windows.Forms.Button nextButton;
+        private System.Windows.Forms.Button refreshButton;
         private System.Windows.Forms.Button postButton;
     }
 }

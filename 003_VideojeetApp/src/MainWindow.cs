@@ -22,9 +22,12 @@ namespace VideojeetApp
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The selected blog as stored now, so that no action saves dates the jobs have moved since.
+        /// </summary>
         private Blog SelectedBlog
         {
-            get { return blogsList.SelectedIndex >= 0 ? blogs[blogsList.SelectedIndex] : null; }
+            get { return blogsList.SelectedIndex >= 0 ? VideoDB.GetBlog(blogs[blogsList.SelectedIndex].ID) : null; }
         }
 
         private void MainWindow_Load(object sender, EventArgs e)
@@ -141,6 +144,11 @@ namespace VideojeetApp
         private void nextButton_Click(object sender, EventArgs e)
         {
             page++;
+            ShowVideos();
+        }
+
+        private void refreshButton_Click(object sender, EventArgs e)
+        {
             ShowVideos();
         }
 

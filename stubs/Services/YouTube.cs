@@ -101,7 +101,7 @@ namespace Services
             }
             if (parts.Length == 4 && parts[2] == "videos")
             {
-                CatalogueVideo video = State.Videos.FirstOrDefault(v => v.Id == parts[3]);
+                CatalogueVideo video = State.Videos.FirstOrDefault(v => v.Id == parts[3] && !v.Private);
                 return video == null ? Reply.Error(404, "Video not found") : Reply.Xml(Namespaced(Entry(video)));
             }
             Channel channel = parts.Length >= 4 && parts[2] == "users" ? State.Channels.FirstOrDefault(c => c.Name == parts[3]) : null;

@@ -79,8 +79,9 @@ namespace Tests
                 Find<Button>(window, "saveButton").PerformClick();
                 Assert.Equal(new[] { "guitar", "piano" }, VideoDB.GetBlogKeywords(blog.ID).OrderBy(k => k));
                 Assert.Equal(new[] { "http://www.youtube.com/user/teacher" }, VideoDB.GetBlogChannels(blog.ID));
-                Assert.Equal(posted, VideoDB.GetBlog(blog.ID).LastUpdatedOn);
-                Assert.Equal(posted.AddHours(1), VideoDB.GetBlog(blog.ID).NextUpdateOn);
+                Blog saved = VideoDB.GetBlog(blog.ID);
+                Assert.Equal(posted, saved.LastUpdatedOn);
+                Assert.Equal(posted.AddHours(1), saved.NextUpdateOn);
 
                 ListView videos = Find<ListView>(window, "videosList");
                 Assert.Equal("Page 1 of 1, 0 unposted", Find<Label>(window, "pageLabel").Text);

@@ -98,36 +98,41 @@ namespace VideojeetApp
 
         private void twitterButton_Click(object sender, EventArgs e)
         {
-            if (SelectedBlog != null)
-                using (ConnectTwitter form = new ConnectTwitter(SelectedBlog))
+            Blog blog = SelectedBlog;
+            if (blog != null)
+                using (ConnectTwitter form = new ConnectTwitter(blog))
                     form.ShowDialog(this);
         }
 
         private void facebookButton_Click(object sender, EventArgs e)
         {
-            if (SelectedBlog != null)
-                using (FBAppDetails form = new FBAppDetails(SelectedBlog))
+            Blog blog = SelectedBlog;
+            if (blog != null)
+                using (FBAppDetails form = new FBAppDetails(blog))
                     form.ShowDialog(this);
         }
 
         private void deleteButton_Click(object sender, EventArgs e)
         {
-            if (SelectedBlog == null)
+            Blog blog = SelectedBlog;
+            if (blog == null)
                 return;
-            VideoDB.DeleteBlog(SelectedBlog.ID);
+            VideoDB.DeleteBlog(blog.ID);
             LoadBlogs();
         }
 
         private void searchButton_Click(object sender, EventArgs e)
         {
-            if (SelectedBlog != null)
-                VideoFenvarexLib.SearchForBlogUpdates(SelectedBlog);
+            Blog blog = SelectedBlog;
+            if (blog != null)
+                VideoFenvarexLib.SearchForBlogUpdates(blog);
         }
 
         private void topButton_Click(object sender, EventArgs e)
         {
-            if (SelectedBlog != null)
-                VideoFenvarexLib.SearchForTopVids(SelectedBlog);
+            Blog blog = SelectedBlog;
+            if (blog != null)
+                VideoFenvarexLib.SearchForTopVids(blog);
         }
 
         private void updateButton_Click(object sender, EventArgs e)

@@ -142,7 +142,7 @@ namespace ObroTro
 			// Result is the feed for the video id in the "videoid" parameter, and Finished is
 			// called afterwards.
 			Result = request.Get<Video>(new FeedQuery(requestUrl));
-			this.Finished();
+			if (this.Finished != null) this.Finished();
 		}
 		
 		public void GetVideoRankParse()
@@ -183,14 +183,14 @@ namespace ObroTro
 						if (node.InnerHtml.Contains(vidid))
 						{
 							Result = limit;
-							this.Finished();
+							if (this.Finished != null) this.Finished();
 							return;
 						}	
 					}
 				}
 			}
 			
-			this.Finished();
+			if (this.Finished != null) this.Finished();
 		}
 		
 		//must be in non-ui thread
@@ -236,7 +236,7 @@ namespace ObroTro
 			}
 			
 			Result = rank;
-			this.Finished();
+			if (this.Finished != null) this.Finished();
 		}
 		
 		public void GetSimilarKeywords()
@@ -280,7 +280,7 @@ namespace ObroTro
 			
 			
 			Result = keywords;
-			this.Finished();
+			if (this.Finished != null) this.Finished();
 			
 		}
 		
@@ -304,7 +304,7 @@ namespace ObroTro
 					Result = n + "-Yes";
 				else Result = n + "-No";
 				
-				this.Finished();
+				if (this.Finished != null) this.Finished();
 			}
 		}
 		
@@ -330,10 +330,10 @@ namespace ObroTro
 				// Only after the loop is it replaced by the list of bools, one per keyword in
 				// input order.
 				Result = n;
-				Updated(); //notify update on percentage
+				if (Updated != null) Updated(); //notify update on percentage
 			}
 			Result = values;
-			this.Finished();
+			if (this.Finished != null) this.Finished();
 		}
 		
 		public string GetWebPageData(string strURL)

@@ -34,7 +34,7 @@ namespace ObroTro
         //------------------------------------------------------------
 		public 	event FinishedDelegate 				Finished;
 		/// <summary>
-		/// Updated is declared but never raised in this class.
+		/// Raised by CheckVidOnPage1NoThread after each keyword it checks.
 		/// </summary>
 		public 	event FinishedDelegate 				Updated;	
         //------------------------------------------------------------
@@ -64,9 +64,9 @@ namespace ObroTro
 		    // Get returns a Feed<Video> that is stored as object, so listeners must cast Result
 		    // back to Feed<Video> before reading it.
 		    Result                          = request.Get<Video>(new FeedQuery(url));
-		    // Raises Finished directly, which throws if no listener is subscribed; an exception
-		    // from the request also skips this call, so listeners hear nothing on failure.
-		    Finished();
+		    // Raises Finished when a listener is subscribed; an exception from the request skips
+		    // this call, so listeners hear nothing on failure.
+		    if (Finished != null) Finished();
 		}
 
         //------------------------------------------------------------

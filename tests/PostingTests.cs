@@ -121,6 +121,29 @@ namespace Tests
         }
 
         [Fact]
+        public void PostBlogGoesOnWithoutTheWatchPageAndAnnouncesNoFailedPost()
+        {
+            Blog blog = WordPressBlog();
+            Video gone = Db.SaveVideo(blog.ID, "zz");
+
+            WorkerPoster.PostBlog(blog);
+
+            Assert.Equal("Video zz", Posts("myblog").Single().Title);
+            Assert.True(VideoDB.GetVideoFromID(gone.ID).Posted);
+
+            blog.Password = "changed";
+            VideoDB.SaveBlog(blog, false);
+            Video refused = Db.SaveVideo(blog.ID, "g08");
+            WorkerPoster.PostBlog(blog);
+
+            Assert.False(VideoDB.GetVideoFromID(refused.ID).Posted);
+            Assert.Single(Posts("myblog"));
+            Assert.Single(Posts("ping"));
+            Assert.Single(Posts("twitter:guitarfan"));
+            Assert.Single(Posts("facebook:777"));
+        }
+
+        [Fact]
         public void RefusedTweetAndPagePostAreFlaggedOnTheBlog()
         {
             Blog blog = WordPressBlog();

@@ -60,10 +60,13 @@ namespace Tests
             Assert.False(VideoDB.IsVideoExisting("x1", b));
             Assert.Equal("x1", VideoDB.GetUnpostedVid(a).YoutubeCode);
             Assert.Equal(2, VideoDB.GetUnpostedVideoCount(a));
+            Video shared = Db.SaveVideo(b, "x1");
 
             first.Posted = true;
             first.Title = "Posted one";
             VideoDB.SaveVideo(first);
+            Assert.False(VideoDB.GetVideoFromID(shared.ID).Posted);
+            Assert.Equal("http://b.example", VideoDB.GetBlogFromVideoID(shared.ID).Url);
             Assert.Equal("Posted one", VideoDB.GetVideoFromID(first.ID).Title);
             Assert.True(VideoDB.GetVideoFromID(first.ID).Posted);
             Assert.Equal(second.ID, VideoDB.GetUnpostedVid(a).ID);
@@ -88,7 +91,6 @@ namespace Tests
             Assert.Equal(Enumerable.Range(max - 19, 20).Reverse(), page1.Select(v => v.ID));
             Assert.Equal(Enumerable.Range(max - 39, 20).Reverse(), page2.Select(v => v.ID));
             Assert.Equal(Enumerable.Range(max - 49, 10).Reverse(), page3.Select(v => v.ID));
-            // Page 4 repeats the last video: the skip passes re-find the smallest id (left as given).
             Assert.Null(VideoDB.GetUnpostedVideos(id, 5, VideoDB.PAGE_SIZE));
             Assert.Null(VideoDB.GetUnpostedVideos(empty, 1, VideoDB.PAGE_SIZE));
         }

@@ -130,13 +130,13 @@ namespace VideoJeeter
 
         /// <summary>
         /// A renewed token is used only for this one request and is not passed back, so the
-        /// caller's copy stays as it was. An empty validation result falls back to the original
-        /// token.
+        /// caller's copy stays as it was. An empty validation result, or a failed refresh,
+        /// falls back to the original token.
         /// </summary>
         public static JObject GetBloggerRequest(string endpoint, Dictionary<string, string> param, string refresh_token, string success_token, string access_token)
         {
             string acctoken = GetValidAccessToken(access_token, refresh_token, success_token);
-            if(acctoken != access_token && acctoken != "")
+            if(acctoken != access_token && !string.IsNullOrEmpty(acctoken))
             {
                 access_token = acctoken;
             }
@@ -155,13 +155,13 @@ namespace VideoJeeter
         }
         /// <summary>
         /// Example: Access_Token "A" has expired and the refresh gives "B", so the blog now holds
-        /// "B", is saved, and the request sends "B". The request always carries acctoken, so an
-        /// empty validation result sends an empty access_token.
+        /// "B", is saved, and the request sends "B". An empty validation result, or a failed
+        /// refresh, keeps and sends the blog's stored token.
         /// </summary>
         public static JObject GetBloggerRequest(string endpoint, Dictionary<string, string> param, VideoFenvarexLib.Blog blog)
         {
             string acctoken = GetValidAccessToken(blog.Access_Token, blog.Refresh_Token, blog.Success_Code);
-            if (acctoken != blog.Access_Token && acctoken != "")
+            if (acctoken != blog.Access_Token && !string.IsNullOrEmpty(acctoken))
             {
                 blog.Access_Token = acctoken;
                 VideoDB.SaveBlog(blog, true);
@@ -170,7 +170,7 @@ namespace VideoJeeter
 
             var req = new RestRequest();
             req.AddParameter("key", API_KEY);
-            req.AddParameter("access_token", acctoken, ParameterType.QueryString);
+            req.AddParameter("access_token", blog.Access_Token, ParameterType.QueryString);
             foreach (var item in param)
             {
                 req.AddParameter(item.Key, item.Value);
@@ -187,7 +187,7 @@ namespace VideoJeeter
         public static JObject GetBloggerRequest(string endpoint, Dictionary<string, string> param, VideoFenvarexLib.Blog blog,JObject jobj)
         {
             string acctoken = GetValidAccessToken(blog.Access_Token, blog.Refresh_Token, blog.Success_Code);
-            if (acctoken != blog.Access_Token && acctoken != "")
+            if (acctoken != blog.Access_Token && !string.IsNullOrEmpty(acctoken))
             {
                 blog.Access_Token = acctoken;
                 VideoDB.SaveBlog(blog, true);
@@ -196,7 +196,7 @@ namespace VideoJeeter
 
             var req = new RestRequest();
             req.AddParameter("key", API_KEY, ParameterType.QueryString);
-            req.AddParameter("access_token", acctoken, ParameterType.QueryString);
+            req.AddParameter("access_token", blog.Access_Token, ParameterType.QueryString);
             foreach (var item in param)
             {
                 req.AddParameter(item.Key, item.Value, ParameterType.QueryString);

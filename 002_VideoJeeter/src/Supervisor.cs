@@ -61,7 +61,7 @@ namespace VideoJeeter
                 List<string> searchchannels = VideoDB.GetBlogChannels(blog.ID);
                 foreach (string channel in searchchannels)
                 {
-                    string[] channelsplit = channel.Split('/');
+                    string[] channelsplit = channel.TrimEnd('/').Split('/');
                     string uploader = channelsplit[channelsplit.Length - 1];
                     object[] data = { uploader, blog };
                     ThreadPool.QueueUserWorkItem(new WaitCallback(WorkerSearcher.SearchChannels), data);

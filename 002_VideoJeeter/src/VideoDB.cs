@@ -553,7 +553,7 @@ namespace VideoJeeter
             else
             {
                 qry = @"UPDATE video SET blogid=@blogid, keywords=@keywords, categories=@categories, description=@description, title=@title, thumbnail=@thumbnail, author=@author, collectedon=@collectedon,
-                        rating=@rating, posted=@posted, postedon=@postedon, youtubecode=@youtubecode, url=@url WHERE youtubecode=@youtubecode";
+                        rating=@rating, posted=@posted, postedon=@postedon, youtubecode=@youtubecode, url=@url WHERE youtubecode=@youtubecode AND blogid=@blogid";
             }
 
             // postedon gets the current time on every save, whatever Posted holds. Keywords pass
@@ -691,12 +691,12 @@ namespace VideoJeeter
         /// <returns></returns>
         public static List<Video> GetUnpostedVideos(int blogid, int page, int pagesize)
         {
-            // Pages run newest first by walking ID boundaries, not by an offset. startid begins at
-            // the blog's highest video ID, and each page before the one requested moves it lower.
-            int startid = GetVidMaxID(blogid);
+            // Pages run newest first by walking ID boundaries, not by an offset. startid begins one
+            // past the blog's highest video ID, and each page before the one requested moves it lower.
+            int startid = GetVidMaxID(blogid) + 1;
 
-            // A startid of 0 means the blog has no video rows at all, and null is returned.
-            if (startid > 0)
+            // A startid of 1 means the blog has no video rows at all, and null is returned.
+            if (startid > 1)
             {
                 // Page 1 needs no skipping and reads from the highest ID itself; a page of 0 or
                 // less does the same, because neither the if nor the loop runs.
@@ -704,8 +704,8 @@ namespace VideoJeeter
                 {
                     // Each pass skips one page: it takes the next pagesize unposted IDs strictly
                     // below startid and moves startid to the smallest of them. With unposted IDs 1
-                    // to 50, pagesize 20 and page 3, the first pass reads 49..30 and sets 30. The
-                    // second pass reads 29..10 and sets 10, and the final query returns 10 down to
+                    // to 50, pagesize 20 and page 3, the first pass reads 50..31 and sets 31. The
+                    // second pass reads 30..11 and sets 11, and the final query returns 10 down to
                     // 1.
                     for (int i = 1; i < page; i++)
                     {
@@ -722,10 +722,9 @@ namespace VideoJeeter
                     }
                 }
 
-                // ID<=startid keeps the boundary row that the skip query left out with a strict <,
-                // so the row whose ID became startid opens this page. For page 1 from 50, this
-                // returns 50 down to 31.
-                string qry = @"SELECT TOP " + pagesize + " * FROM video WHERE blogid=@blogid AND posted = false AND ID<=@startid ORDER BY ID DESC";
+                // ID<startid leaves out the row that closed the page before, so the pages do not
+                // overlap. For page 1 from 51, this returns 50 down to 31.
+                string qry = @"SELECT TOP " + pagesize + " * FROM video WHERE blogid=@blogid AND posted = false AND ID<@startid ORDER BY ID DESC";
                 Video video = null;
                 // Filled from newest to oldest, matching the ORDER BY ID DESC.
                 List<Video> retval = new List<Video>();

@@ -397,9 +397,9 @@ namespace VideoJeeter
             List<string> searchchannels = VideoDB.GetBlogChannels(blog.ID);
             foreach (string channel in searchchannels)
             {
-                // Only the last path segment is used as the uploader name, so ".../user/abc" gives
-                // "abc" and a trailing slash gives an empty name.
-                string[] channelsplit = channel.Split('/');
+                // Only the last path segment is used as the uploader name, so ".../user/abc" and
+                // ".../user/abc/" give "abc".
+                string[] channelsplit = channel.TrimEnd('/').Split('/');
                 string uploader = channelsplit[channelsplit.Length - 1];
                 object[] data = { uploader, blog };
                 ThreadPool.QueueUserWorkItem(new WaitCallback(WorkerSearcher.SearchChannels), data);
@@ -499,6 +499,8 @@ namespace VideoJeeter
                     { "content", ex.Response != null ? ex.Response.Headers.ToString() : "" },
                     { "error", "There was an error fetching data from the network."}
                 };
+                // The error response holds its connection until it is closed.
+                if (ex.Response != null) ex.Response.Close();
 
                 return retval;
 

@@ -33,7 +33,10 @@ namespace VideoJeeter
             {
                 if (vid.Keywords.Length == 0)
                 {
-                    List<string> kw = GetVideoKeywords(vid.YoutubeCode);
+                    // A watch page that cannot be read leaves the keywords empty, as one without
+                    // them does, instead of ending the process from this pool thread.
+                    List<string> kw = new List<string>();
+                    try { kw = GetVideoKeywords(vid.YoutubeCode); } catch { }
                     string jkw = "";
                     foreach (string word in kw)
                     {
@@ -59,7 +62,8 @@ namespace VideoJeeter
 
             if (vid.Keywords.Length == 0)
             {
-                List<string> kw = GetVideoKeywords(vid.YoutubeCode);
+                List<string> kw = new List<string>();
+                try { kw = GetVideoKeywords(vid.YoutubeCode); } catch { }
                 string jkw = "";
                 foreach (string word in kw)
                 {
@@ -73,9 +77,9 @@ namespace VideoJeeter
         }
 
         /// <summary>
-        /// Posts according to blog.Type; any other type leaves link empty. An exception from any
-        /// step is swallowed by the outer catch and ends the method, so later steps such as
-        /// announcing are skipped.
+        /// Posts according to blog.Type; any other type leaves link empty, and an empty link ends
+        /// the method. An exception from any step is swallowed by the outer catch and ends the
+        /// method, so later steps such as announcing are skipped.
         /// </summary>
         public static void MakePost(VideoFenvarexLib.Video vid, VideoFenvarexLib.Blog blog)
         {
@@ -101,6 +105,7 @@ namespace VideoJeeter
                     vid.PostedOn = DateTime.Now;
                     VideoDB.SaveVideo(vid);
                 }
+                else return; // nothing was posted, so there is nothing to ping or announce
 
                 // The ping result is ignored.
                 if (blog.PingSearch)
@@ -194,7 +199,8 @@ namespace VideoJeeter
         /// <summary>
         /// Downloads the watch page and takes the text between the "keywords": " marker and the
         /// next "," sequence. It HTML-decodes that text and splits it on commas, dropping empty
-        /// pieces. A marker that is not found, or is found at position 0, gives an empty list.
+        /// pieces. A marker that is not found, is found at position 0, or has no "," after it,
+        /// gives an empty list.
         /// </summary>
         public static List<string> GetVideoKeywords(string videoid)
         {
@@ -206,6 +212,7 @@ namespace VideoJeeter
             {
                 int startind = ind + strtosearch.Length;
                 int endind = data.IndexOf("\",", startind);
+                if (endind < 0) return new List<string>();
                 string retdata = data.Substring(startind, endind - startind);
                 List<string> keywords = System.Web.HttpUtility.HtmlDecode(retdata).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 return keywords;
@@ -224,14 +231,13 @@ namespace VideoJeeter
             HttpWebRequest objRequest = (HttpWebRequest)WebRequest.Create(strURL);
             objRequest.Method = "GET";
 
-            HttpWebResponse objResponse = (HttpWebResponse)objRequest.GetResponse();
+            using (HttpWebResponse objResponse = (HttpWebResponse)objRequest.GetResponse())
+            using (StreamReader objReader = new StreamReader(objResponse.GetResponseStream()))
+            {
+                strResult = objReader.ReadToEnd().Trim();
 
-
-            StreamReader objReader = new StreamReader(objResponse.GetResponseStream());
-
-            strResult = objReader.ReadToEnd().Trim();
-
-            objReader.Close();
+                objReader.Close();
+            }
 
             return strResult;
         }

@@ -8,6 +8,7 @@ using System.Net;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
 using Services;
 using VideoJeeter;
 using VideojeetApp;
@@ -200,6 +201,12 @@ namespace Tests
                 Assert.NotNull(online.State.Valid("google-refresh", form.Refresh_Token));
                 Blog live = VideojeetApp.BloggerAPI.GetBlogs(form.Refresh_Token, form.Success_Token, form.Access_Token).Single();
                 Assert.Equal("1001", live.BlogID);
+
+                // The blog's own calls carry its token: a read, and a post with a JSON body.
+                JObject mine = VideojeetApp.BloggerAPI.GetBloggerRequest("users/self/blogs", new Dictionary<string, string>(), live);
+                Assert.Equal("1001", (string)mine["items"][0]["id"]);
+                VideojeetApp.BloggerAPI.GetBloggerRequest("blogs/1001/posts", new Dictionary<string, string>(), live, JObject.FromObject(new { title = "From the app", content = "c" }));
+                Assert.Equal("From the app", online.State.Posts.Single().Title);
             }
         }
 

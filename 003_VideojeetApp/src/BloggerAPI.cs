@@ -113,10 +113,10 @@ namespace VideojeetApp
         public static JObject GetBloggerRequest(string endpoint, Dictionary<string, string> param, string refresh_token, 
             string success_token, string access_token)
         {
-            // GetValidAccessToken returns "" for any tokeninfo error other than invalid_token; in
-            // that case the caller's original token is still sent.
+            // GetValidAccessToken returns "" for any tokeninfo error other than invalid_token, and
+            // null when the refresh fails; in both cases the caller's original token is still sent.
             string nacess = GetValidAccessToken(access_token, refresh_token, success_token);
-            if (nacess != access_token && nacess != "")
+            if (nacess != access_token && !string.IsNullOrEmpty(nacess))
             {
                 access_token = nacess;
             }
@@ -137,7 +137,7 @@ namespace VideojeetApp
         public static JObject GetBloggerRequest(string endpoint, Dictionary<string, string> param, Blog blog)
         {
             string accesstoken = GetValidAccessToken(blog.Access_Token, blog.Refresh_Token, blog.Success_Code);
-            if (accesstoken != blog.Access_Token && accesstoken != "")
+            if (accesstoken != blog.Access_Token && !string.IsNullOrEmpty(accesstoken))
             {
                 blog.Access_Token = accesstoken;
                 // Persists the renewed token so that later calls start from it instead of
@@ -147,6 +147,7 @@ namespace VideojeetApp
             RestClient client = new RestClient(BLOGGER_BASE_URL + endpoint);
             RestRequest request = new RestRequest();
             request.AddParameter("key", API_KEY);
+            request.AddParameter("access_token", blog.Access_Token, ParameterType.QueryString);
             foreach (var p in param)
             {
                 request.AddParameter(p.Key, p.Value);
@@ -159,20 +160,21 @@ namespace VideojeetApp
             JObject jobj /* Body based content type */)
         {
             string accesstoken = GetValidAccessToken(blog.Access_Token, blog.Refresh_Token, blog.Success_Code);
-            if (accesstoken != blog.Access_Token && accesstoken != "")
+            if (accesstoken != blog.Access_Token && !string.IsNullOrEmpty(accesstoken))
             {
                 blog.Access_Token = accesstoken;
                 VideoDB.SaveBlog(blog, true);
             }
             RestClient client = new RestClient(BLOGGER_BASE_URL + endpoint);
             RestRequest request = new RestRequest();
-            request.AddParameter("key", API_KEY);
+            request.AddParameter("key", API_KEY, ParameterType.QueryString);
+            request.AddParameter("access_token", blog.Access_Token, ParameterType.QueryString);
             foreach (var p in param)
             {
-                request.AddParameter(p.Key, p.Value);
+                request.AddParameter(p.Key, p.Value, ParameterType.QueryString);
             }
-            // The JSON object is sent as the POST body, while the key and the entries in param
-            // stay URL parameters.
+            // The JSON object is sent as the POST body, while the key, the token and the entries in
+            // param stay URL parameters.
             request.RequestFormat = DataFormat.Json;
             request.AddParameter("application/json", jobj, ParameterType.RequestBody);
             request.Method = Method.POST;

@@ -16,25 +16,27 @@ namespace VideojeetApp
 
 			// Get the response.
 
-			var response = (HttpWebResponse)request.GetResponse ();
+			using (var response = (HttpWebResponse)request.GetResponse ()) {
 
-			// Get the stream containing content returned by the server.
+				// Get the stream containing content returned by the server.
 
-			var dataStream = response.GetResponseStream ();
+				var dataStream = response.GetResponseStream ();
 
-			// Open the stream using a StreamReader for easy access.
+				// Open the stream using a StreamReader for easy access.
 
-			var reader = new StreamReader (dataStream);
+				using (var reader = new StreamReader (dataStream)) {
 
-			// Read the content.
+					// Read the content.
 
-			var responseFromServer = reader.ReadToEnd ().Trim ();
+					var responseFromServer = reader.ReadToEnd ().Trim ();
 
-			// Clean up the streams.
+					// Clean up the streams.
 
-			reader.Close ();
+					reader.Close ();
 
-			return responseFromServer;
+					return responseFromServer;
+				}
+			}
 		}
 	}
 }

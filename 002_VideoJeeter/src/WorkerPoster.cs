@@ -33,10 +33,7 @@ namespace VideoJeeter
             {
                 if (vid.Keywords.Length == 0)
                 {
-                    // A watch page that cannot be read leaves the keywords empty, as one without
-                    // them does, instead of ending the process from this pool thread.
-                    List<string> kw = new List<string>();
-                    try { kw = GetVideoKeywords(vid.YoutubeCode); } catch { }
+                    List<string> kw = GetVideoKeywords(vid.YoutubeCode);
                     string jkw = "";
                     foreach (string word in kw)
                     {
@@ -62,8 +59,7 @@ namespace VideoJeeter
 
             if (vid.Keywords.Length == 0)
             {
-                List<string> kw = new List<string>();
-                try { kw = GetVideoKeywords(vid.YoutubeCode); } catch { }
+                List<string> kw = GetVideoKeywords(vid.YoutubeCode);
                 string jkw = "";
                 foreach (string word in kw)
                 {
@@ -199,13 +195,16 @@ namespace VideoJeeter
         /// <summary>
         /// Downloads the watch page and takes the text between the "keywords": " marker and the
         /// next "," sequence. It HTML-decodes that text and splits it on commas, dropping empty
-        /// pieces. A marker that is not found, is found at position 0, or has no "," after it,
-        /// gives an empty list.
+        /// pieces. A page that cannot be read, or a marker that is not found, is found at
+        /// position 0 or has no "," after it, gives an empty list: the callers run on pool
+        /// threads, where an exception would end the process.
         /// </summary>
         public static List<string> GetVideoKeywords(string videoid)
         {
             string url = "https://www.youtube.com/watch?v=" + videoid.URLEncode();
-            string data = GetWebPageData(url);
+            string data;
+            try { data = GetWebPageData(url); }
+            catch { return new List<string>(); }
             string strtosearch = "\"keywords\": \"";
             int ind = data.IndexOf(strtosearch);
             if (ind > 0)
@@ -235,8 +234,6 @@ namespace VideoJeeter
             using (StreamReader objReader = new StreamReader(objResponse.GetResponseStream()))
             {
                 strResult = objReader.ReadToEnd().Trim();
-
-                objReader.Close();
             }
 
             return strResult;

@@ -30,10 +30,6 @@ namespace VideojeetApp
 
 					var responseFromServer = reader.ReadToEnd ().Trim ();
 
-					// Clean up the streams.
-
-					reader.Close ();
-
 					return responseFromServer;
 				}
 			}

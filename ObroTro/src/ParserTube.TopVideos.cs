@@ -20,7 +20,7 @@ namespace ObroTro
         List<VideoInfo> lvideos = new List<VideoInfo>();
 
         var page_size = PAGESIZE;
-        var cl = new RestClient("https://www.googleapis.com/youtube/v3/search");
+        var cl = new RestClient(YT_BASE_URL + "search");
 
         var request = new RestRequest();
 

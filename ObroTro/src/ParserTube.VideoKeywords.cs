@@ -18,7 +18,7 @@ namespace ObroTro
         {
             List<string> resultado = new List<string>();
 
-            var client = new RestClient("https://www.googleapis.com/youtube/v3/videos");
+            var client = new RestClient(YT_BASE_URL + "videos");
             var request = new RestRequest();
             request.AddParameter("id", videoId);
             request.AddParameter("key", APIKEY_YOUTUBE);

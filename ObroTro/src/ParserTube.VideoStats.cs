@@ -39,7 +39,7 @@ namespace ObroTro
                 // For example "a,b," becomes "a,b".
                 ids = ids.Substring(0, ids.Length - 1); // trim trailing comma
 
-                var client = new RestClient("https://www.googleapis.com/youtube/v3/videos");
+                var client = new RestClient(YT_BASE_URL + "videos");
                 var request = new RestRequest();
                 request.AddParameter("key", APIKEY_YOUTUBE);
                 request.AddParameter("part", "snippet,statistics");

@@ -894,7 +894,7 @@ namespace VideoJeeter
             // than read again, so a step that swallows its own errors still counts as done.
             double ver = GetDatabaseVersion();
 
-            while (ver < 4)
+            while (ver < Globals.DATABASE_VERSION)
             {
                 if (ver == 1)
                 {

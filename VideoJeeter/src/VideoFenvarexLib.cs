@@ -316,7 +316,7 @@ namespace VideoJeeter
 
             JoeBlogs.Post post = new JoeBlogs.Post();
             // Always a fixed YouTube iframe; blog.EmbedCode is not used here.
-            post.Body = "<iframe width='420' height='315' src='http://www.youtube.com/embed/[videocode]' frameborder='0' allowfullscreen></iframe>"
+            post.Body = Globals.EMBED_YOUTUBE
                         .Replace("[videocode]", video.YoutubeCode)
                         + video.Description.ToHtmlParagraphs()
                         + blog.Note.ToHtmlParagraphs();
@@ -545,7 +545,7 @@ namespace VideoJeeter
         {
             StringBuilder url = new StringBuilder("http://api.bitly.com/v3/shorten?login=[login]&apiKey=[apikey]&longUrl=[longurl]&format=json");
             url.Replace("[login]", "YOUR_BITLY_LOGIN");
-            url.Replace("[apikey]", "YOUR_BITLY_API_KEY");
+            url.Replace("[apikey]", Globals.BITLY_API_KEY);
             url.Replace("[longurl]", longurl.URLEncode());
 
             Dictionary<string, object> results = GetWebPageData(url.ToString());

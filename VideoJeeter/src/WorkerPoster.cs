@@ -131,17 +131,17 @@ namespace VideoJeeter
 
                         tokens.AccessToken = blog.TwToken;
                         tokens.AccessTokenSecret = blog.TwTokenSecret;
-                        tokens.ConsumerKey = "YOUR_TWITTER_CONSUMER_KEY";
-                        tokens.ConsumerSecret = "YOUR_TWITTER_CONSUMER_SECRET";
+                        tokens.ConsumerKey = Globals.TWITTER_CONSUMER_KEY;
+                        tokens.ConsumerSecret = Globals.TWITTER_CONSUMER_SECRET;
 
                         string tweet = "";
                         // Keeps the tweet within 140 characters: a 150-character title with a
                         // 22-character link gives 150 + 1 + 22 > 140, so the title goes through
                         // GetWordInLimit(117) before the space and link are added.
-                        if (vid.Title.Length + 1 + shortlink.Length > 140)
+                        if (vid.Title.Length + 1 + shortlink.Length > Globals.TWITTER_MAX_LENGTH)
                         {
 
-                            int lengthavail = 140 - shortlink.Length - 1;
+                            int lengthavail = Globals.TWITTER_MAX_LENGTH - shortlink.Length - 1;
                             tweet = vid.Title.GetWordInLimit(lengthavail) + " " + shortlink;
 
                         }

@@ -125,7 +125,7 @@ namespace VideoJeeter
             // NextSearchOn to 12:00. Every keyword job for the blog writes these same two dates.
             blog.LastSearchOn = DateTime.Now;
             VideoDB.ChangeBlogLastSearchDate(blog.ID, blog.LastSearchOn);
-            blog.NextSearchOn = DateTime.Now.AddHours(3);
+            blog.NextSearchOn = DateTime.Now.AddHours(Globals.SEARCH_GAP);
             VideoDB.ChangeBlogNextSearchDate(blog.ID, blog.NextSearchOn);
         }
 
@@ -179,7 +179,7 @@ namespace VideoJeeter
 
             blog.LastSearchOn = DateTime.Now;
             VideoDB.ChangeBlogLastSearchDate(blog.ID, blog.LastSearchOn);
-            blog.NextSearchOn = DateTime.Now.AddHours(3);
+            blog.NextSearchOn = DateTime.Now.AddHours(Globals.SEARCH_GAP);
             VideoDB.ChangeBlogNextSearchDate(blog.ID, blog.NextSearchOn);
 
         }

@@ -37,8 +37,7 @@ namespace VideojeetApp
             // Because response_type=token, the token comes back in the fragment of the
             // login_success redirect rather than through a code exchange. The [appid] placeholder
             // is replaced with _appid.
-            string url = ("https://www.facebook.com/dialog/oauth?client_id=[appid]&redirect_uri=https://www.facebook.com/connect/login_success.html&"+
-                "scope=publish_actions,publish_stream,manage_pages&response_type=token").Replace("[appid]", _appid);
+            string url = FBChap.FB_LOGIN_URL.Replace("[appid]", _appid);
             content.Navigate(url);
         }
 

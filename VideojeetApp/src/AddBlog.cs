@@ -85,7 +85,7 @@ namespace VideojeetApp
                         blog.State = PostState.Immediate;
                         // [videocode] is left in place as a placeholder inside the saved embed
                         // code.
-                        blog.EmbedCode = "<iframe width='420' height='315' src='http://www.youtube.com/embed/[videocode]' frameborder='0' allowfullscreen></iframe>";
+                        blog.EmbedCode = VideoJeeter.Globals.EMBED_YOUTUBE;
                         VideoJeeter.VideoDB.SaveBlog(blog, false);
                     }
                     this.Result = true;
@@ -206,7 +206,7 @@ namespace VideojeetApp
                     MaxPostCountDaily = 15,
                     PingSearch =true,
                     State = PostState.Immediate,
-                    EmbedCode = "<iframe width='420' height='315' src='http://www.youtube.com/embed/[videocode]' frameborder='0' allowfullscreen></iframe>",
+                    EmbedCode = VideoJeeter.Globals.EMBED_YOUTUBE,
                 },false);
             this.Result = true;
             this.Close();

@@ -37,7 +37,7 @@ namespace VideojeetApp
             {
                 this.Cursor = Cursors.WaitCursor;
                 this.Token = Jeetwitter.GetRequestToken();
-                Process.Start("https://api.twitter.com/oauth/authorize?oauth_token=" + this.Token.Token);
+                Process.Start(Jeetwitter.TWITTER_AUTHORIZE_URL + this.Token.Token);
             }
             finally
             {

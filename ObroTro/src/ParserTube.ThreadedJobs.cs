@@ -122,8 +122,7 @@ namespace ObroTro
 			
 			YouTubeRequest request = new YouTubeRequest(settings);
 
-			Feed<Video> out_vidfeed = request.Get<Video>(new FeedQuery(requestUrl));
-			return out_vidfeed;			
+			return request.Get<Video>(new FeedQuery(requestUrl));
 		}
 	
 		public void GetVideoDetails() 
@@ -295,7 +294,7 @@ namespace ObroTro
 			// it.
 			for(int n=0; n<=keywords.Count-1; n++)
 			{
-				Keyword kwd = (Keyword)keywords[n];
+				Keyword kwd = keywords[n];
 				string requestUrl = "http://www.google.com/search?q=" + Functions.Extensions.URLEncode(kwd.Title);
 				string strwebsrc = DownloadWebPage(requestUrl);
 				// The page counts as showing a video only when both markers appear. A failed
@@ -318,7 +317,7 @@ namespace ObroTro
 			List<bool> values = new List<bool>();
 			for(int n=0; n<=keywords.Count-1; n++)
 			{
-				Keyword kwd = (Keyword)keywords[n];
+				Keyword kwd = keywords[n];
 				string requestUrl = "http://www.google.com/search?q=" + Functions.Extensions.URLEncode(kwd.Title);
 				string strwebsrc = DownloadWebPage(requestUrl);
 				
@@ -494,19 +493,19 @@ namespace ObroTro
 				video.Rank = vid.Rank.ToString();
 				// Each ToString call here throws when that string property is null.
 				video.Category = vid.Category.ToString();
-				video.CommentCount = Functions.Functions.FormatNum(Convert.ToInt32(vid.CommentCount));
+				video.CommentCount = Functions.Functions.FormatNum(vid.CommentCount);
 				video.Description = vid.Description.ToString();
-				video.FavoriteCount = Functions.Functions.FormatNum(Convert.ToInt32(vid.FavoriteCount));
+				video.FavoriteCount = Functions.Functions.FormatNum(vid.FavoriteCount);
 				video.Keywords = vid.Keywords.ToString();
 				video.Published = Functions.Functions.GetRelativeTime(vid.Published);
 				// A rating of 0 is shown as "--". Otherwise it gets at most two decimals, so 4.567
 				// becomes "4.57".
-				video.Rating = (vid.Rating != 0) ? Convert.ToDouble(vid.Rating).ToString("#.##") : "--";
+				video.Rating = (vid.Rating != 0) ? vid.Rating.ToString("#.##") : "--";
 				
 				video.Title = vid.Title.ToString();
 				video.Uploader = vid.Uploader.ToString();
 				video.URL = vid.URL;
-				video.ViewCount = Functions.Functions.FormatNum(Convert.ToInt32(vid.ViewCount));
+				video.ViewCount = Functions.Functions.FormatNum(vid.ViewCount);
 			
 				vids.Add(video);
 			}

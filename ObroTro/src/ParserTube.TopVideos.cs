@@ -19,14 +19,13 @@ namespace ObroTro
     {
         List<VideoInfo> lvideos = new List<VideoInfo>();
 
-        var page_size = PAGESIZE;
         var cl = new RestClient(YT_BASE_URL + "search");
 
         var request = new RestRequest();
 
         request.AddParameter("key", APIKEY_YOUTUBE);
         request.AddParameter("part","snippet");        
-        request.AddParameter("maxResults", page_size);
+        request.AddParameter("maxResults", PAGESIZE);
         request.AddParameter("type", "video");
         request.AddParameter("q", keyword);
         request.AddParameter("order", vidorder);
@@ -66,7 +65,7 @@ namespace ObroTro
 
                     nvid.URL = "http://www.youtube.com/watch?v=" + nvid.VideoID;
                     // Items without a video id are dropped, so the list may hold fewer than
-                    // page_size entries.
+                    // PAGESIZE entries.
                     if (!string.IsNullOrEmpty(nvid.VideoID))
                     {
                         lvideos.Add(nvid);

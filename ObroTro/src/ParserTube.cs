@@ -86,8 +86,7 @@ namespace ObroTro
 			    settings.PageSize           =   PAGESIZE;
                 settings.AutoPaging         =   true;
 		        var request                 =   new YouTubeRequest(settings);
-                var result                  =   request.Get<Video>(new FeedQuery(url));
-		        return result;
+		        return request.Get<Video>(new FeedQuery(url));
             }
             catch
             {

@@ -22,15 +22,13 @@ namespace VideoJeeter
 
         public static OAuthTokenResponse GetRequestToken()
         {
-            OAuthTokenResponse req = OAuthUtility.GetRequestToken(Globals.TWITTER_CONSUMER_KEY, Globals.TWITTER_CONSUMER_SECRET, CALLBACK_URL);
-            return req;
+            return OAuthUtility.GetRequestToken(Globals.TWITTER_CONSUMER_KEY, Globals.TWITTER_CONSUMER_SECRET, CALLBACK_URL);
         }
 
         public static OAuthTokenResponse GetAccessToken(OAuthTokenResponse token, String pin)
         {
             // Only token.Token is read, so a null token throws before any request is sent.
-            OAuthTokenResponse access = OAuthUtility.GetAccessToken(Globals.TWITTER_CONSUMER_KEY, Globals.TWITTER_CONSUMER_SECRET, token.Token, pin);
-            return access;
+            return OAuthUtility.GetAccessToken(Globals.TWITTER_CONSUMER_KEY, Globals.TWITTER_CONSUMER_SECRET, token.Token, pin);
         }
 
     }

@@ -795,8 +795,7 @@ namespace VideoJeeter
             // posted=0 is the same test as posted = false in the other queries, since Access
             // stores No as 0.
             string qry = "SELECT COUNT(ID) FROM video WHERE blogid=@blogid AND posted=0";
-            int retval = Convert.ToInt32(DBManager.ExecuteScalar(qry, new Dictionary<string, object>() { { "blogid", blogid } }));
-            return retval;
+            return Convert.ToInt32(DBManager.ExecuteScalar(qry, new Dictionary<string, object>() { { "blogid", blogid } }));
         }
 
         /// <summary>

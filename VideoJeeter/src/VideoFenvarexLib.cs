@@ -217,9 +217,7 @@ namespace VideoJeeter
             bs.Credentials = new GDataCredentials(emailid, pass);
             FeedQuery query = new FeedQuery();
             query.Uri = new Uri("http://www.blogger.com/feeds/default/blogs");
-            AtomFeed resultFeed = null;
-
-            resultFeed = bs.Query(query);
+            AtomFeed resultFeed = bs.Query(query);
 
 
 
@@ -433,8 +431,7 @@ namespace VideoJeeter
                 url += "/xmlrpc.php";
 
             IWordPressWrapper wpw = new WordPressWrapper(url, login, pass);
-            int cat = wpw.GetAuthors().Count();
-            if (cat > 0)
+            if (wpw.GetAuthors().Count() > 0)
             {
                 return true;
             }

@@ -120,7 +120,6 @@ namespace VideoJeeter
                     }
 
                  //post to twitter
-                    int linklength = shortlink.Length;
                     //post the url with a possible 140char limit
                     if (!string.IsNullOrEmpty(blog.TwScreenName) && !string.IsNullOrEmpty(blog.TwUserID))
                     {
@@ -170,7 +169,7 @@ namespace VideoJeeter
                         {
 
 
-                            var result = fb.Post(blog.FBPageID + "/feed", new
+                            fb.Post(blog.FBPageID + "/feed", new
                             {
                                 message = vid.Title + Environment.NewLine + vid.Description + " " + shortlink
                             });

@@ -37,8 +37,7 @@ namespace VideojeetApp
             // Because response_type=token, the token comes back in the fragment of the
             // login_success redirect rather than through a code exchange. The [appid] placeholder
             // is replaced with _appid.
-            string url = FBChap.FB_LOGIN_URL.Replace("[appid]", _appid);
-            content.Navigate(url);
+            content.Navigate(FBChap.FB_LOGIN_URL.Replace("[appid]", _appid));
         }
 
         private void content_Navigating(object sender, WebBrowserNavigatingEventArgs e)

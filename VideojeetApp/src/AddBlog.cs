@@ -66,7 +66,6 @@ namespace VideojeetApp
                 // The id holds the HTML-encoded URL, and the browser decodes it when parsing. That
                 // decoded value is what gets compared with the raw Blog.Url.
                 string url = eachblog.Id;
-                string title = eachblog.GetAttribute("title");
                 // Only inputs whose checked attribute reads "True" are saved. Every other input on
                 // the page is skipped.
                 if (result == "True")

@@ -69,10 +69,9 @@ namespace VideojeetApp
             request.AddParameter("grant_type", "authorization_code");
             request.Method = Method.POST;
             var response = client.Execute(request);
-            var raw = response.Content;
             // JObject.Parse throws if the response body is empty or not JSON, for example when the
             // request fails to connect.
-            dynamic jobj = JObject.Parse(raw);
+            dynamic jobj = JObject.Parse(response.Content);
             string accesstoken = jobj.access_token;
             refresh_token = jobj.refresh_token;
             return accesstoken;
@@ -89,8 +88,7 @@ namespace VideojeetApp
             request.AddParameter("grant_type", "refresh_token");
             request.Method = Method.POST;
             var response = client.Execute(request);
-            var raw = response.Content;
-            dynamic jobj = JObject.Parse(raw);
+            dynamic jobj = JObject.Parse(response.Content);
             string accesstoken = jobj.access_token;
             refresh_token = jobj.refresh_token;
             return accesstoken;
@@ -106,8 +104,7 @@ namespace VideojeetApp
                 request.AddParameter(p.Key, p.Value);
             }
             var response = client.Execute(request);
-            var raw = response.Content;
-            return JObject.Parse(raw);
+            return JObject.Parse(response.Content);
         }
 
         public static JObject GetBloggerRequest(string endpoint, Dictionary<string, string> param, string refresh_token, 
@@ -130,8 +127,7 @@ namespace VideojeetApp
                 request.AddParameter(p.Key, p.Value);
             }
             var response = client.Execute(request);
-            var raw = response.Content;
-            return JObject.Parse(raw);
+            return JObject.Parse(response.Content);
         }
 
         public static JObject GetBloggerRequest(string endpoint, Dictionary<string, string> param, Blog blog)
@@ -153,8 +149,7 @@ namespace VideojeetApp
                 request.AddParameter(p.Key, p.Value);
             }
             var response = client.Execute(request);
-            var raw = response.Content;
-            return JObject.Parse(raw);
+            return JObject.Parse(response.Content);
         }
         public static JObject GetBloggerRequest(string endpoint, Dictionary<string, string> param, Blog blog, 
             JObject jobj /* Body based content type */)
@@ -179,8 +174,7 @@ namespace VideojeetApp
             request.AddParameter("application/json", jobj, ParameterType.RequestBody);
             request.Method = Method.POST;
             var response = client.Execute(request);
-            var raw = response.Content;
-            return JObject.Parse(raw);
+            return JObject.Parse(response.Content);
         }
 
         /// <summary>

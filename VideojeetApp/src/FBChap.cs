@@ -78,9 +78,7 @@ namespace VideojeetApp
 		public static string GetLongTermToken (string appid, string appsecret, string accesstoken)
 		{
 			var tokenURL = TOKEN_EXCHANGE.Replace (@"[appid]", appid).Replace (@"[appsecret]", appsecret).Replace (@"[accesstoken]", accesstoken);
-			var result = Functions.Functions.GetWebPageData (tokenURL, "");
-
-			return result;
+			return Functions.Functions.GetWebPageData (tokenURL, "");
 		}
 	}
 }

@@ -28,9 +28,7 @@ namespace VideojeetApp
 
 					// Read the content.
 
-					var responseFromServer = reader.ReadToEnd ().Trim ();
-
-					return responseFromServer;
+					return reader.ReadToEnd ().Trim ();
 				}
 			}
 		}

@@ -127,10 +127,10 @@ namespace ObroTro
 	
 		public void GetVideoDetails() 
 		{
-			string keyword = Parameters["videoid"].ToString();
+			string videoid = Parameters["videoid"].ToString();
 			
 			// Set request URL
-			string requestUrl = "http://gdata.youtube.com/feeds/api/videos/" + keyword;
+			string requestUrl = "http://gdata.youtube.com/feeds/api/videos/" + videoid;
 			
 			YouTubeRequestSettings settings = new YouTubeRequestSettings(APPLICATION_NAME, DEV);
 			settings.PageSize = 10;

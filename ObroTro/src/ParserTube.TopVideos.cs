@@ -19,7 +19,7 @@ namespace ObroTro
     {
         List<VideoInfo> lvideos = new List<VideoInfo>();
 
-        var cl = new RestClient(YT_BASE_URL + "search");
+        var client = new RestClient(YT_BASE_URL + "search");
 
         var request = new RestRequest();
 
@@ -30,13 +30,13 @@ namespace ObroTro
         request.AddParameter("q", keyword);
         request.AddParameter("order", vidorder);
 
-        var response2 = cl.Execute(request);
+        var response = client.Execute(request);
         
         try 
         {
             // Parsing happens inside the try because a failed request leaves Content empty or
             // non-JSON, which throws here.
-            dynamic data = JObject.Parse(response2.Content);
+            dynamic data = JObject.Parse(response.Content);
             if (data != null && data.items != null && data.items.Count > 0)
             {
                 foreach (var vid in data.items)

@@ -93,7 +93,7 @@ namespace VideoJeeter
         /// happen as one step. Without it, two keyword jobs for the same blog could both find a
         /// video missing and store it twice.
         /// </summary>
-        static Object lockobj1 = new Object();
+        static Object lockobj = new Object();
 
         /// <summary>
         /// Expects datain as { keyword, Blog } and asks ParserTube for the keyword's videos in date
@@ -163,11 +163,11 @@ namespace VideoJeeter
         public static void SearchChannels(object datain)
         {
             object[] data = (object[])datain;
-            string keyword = data[0].ToString();
+            string uploader = data[0].ToString();
             VideoFenvarexLib.Blog blog = (VideoFenvarexLib.Blog)data[1];
 
             ParserTube pt = new ParserTube();
-            Feed<Video> videos = pt.GetUploaderVideos(keyword);
+            Feed<Video> videos = pt.GetUploaderVideos(uploader);
             try
             {
                 AddVideos(videos.Entries.Select(v => new ParserTube.VideoInfo() { VideoID = v.VideoId, Title = v.Title.Text, Description = v.Description, Keywords = v.Keywords }).ToList(), blog);
@@ -209,7 +209,7 @@ namespace VideoJeeter
                 newvideo.YoutubeCode = video.VideoID;
                 newvideo.Url = "http://youtube.com/watch?v=" + newvideo.YoutubeCode;
 
-                lock (lockobj1)
+                lock (lockobj)
                 {
                     if (!VideoDB.IsVideoExisting(newvideo.YoutubeCode, blog.ID))
                     {

@@ -112,10 +112,10 @@ namespace VideojeetApp
         {
             // GetValidAccessToken returns "" for any tokeninfo error other than invalid_token, and
             // null when the refresh fails; in both cases the caller's original token is still sent.
-            string nacess = GetValidAccessToken(access_token, refresh_token, success_token);
-            if (nacess != access_token && !string.IsNullOrEmpty(nacess))
+            string validtoken = GetValidAccessToken(access_token, refresh_token, success_token);
+            if (validtoken != access_token && !string.IsNullOrEmpty(validtoken))
             {
-                access_token = nacess;
+                access_token = validtoken;
             }
 
             RestClient client = new RestClient(BLOGGER_BASE_URL + endpoint);

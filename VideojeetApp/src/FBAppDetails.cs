@@ -19,9 +19,9 @@ namespace VideojeetApp
         /// Template for one page checkbox: [pgid] gets a 1-based counter, so the second page
         /// becomes id 'pg2'. The tag carries the encoded token.
         /// </summary>
-        private string _temp = "<input type='checkbox' id='pg[pgid]' tag='[pacctok]' name='pgs'  class='pgs' /> <label for='pg[pgid]'>[pgtitle]</label><br />";
+        private string _template = "<input type='checkbox' id='pg[pgid]' tag='[pacctok]' name='pgs'  class='pgs' /> <label for='pg[pgid]'>[pgtitle]</label><br />";
 
-        System.Text.StringBuilder tmp = new System.Text.StringBuilder();
+        System.Text.StringBuilder pagelist = new System.Text.StringBuilder();
 
        public FBAppDetails(VideoFenvarexLib.Blog blog)
         {
@@ -52,7 +52,7 @@ namespace VideojeetApp
                 int i = 1;
                 foreach (KeyValuePair<string, string> kvp in pgs)
                 {
-                    tmp.Append(_temp.Replace("[pgid]" , i.ToString()).Replace("[pgtitle]" , System.Net.WebUtility.HtmlEncode(kvp.Key)).Replace("[pacctok]" , System.Net.WebUtility.HtmlEncode(kvp.Value)));
+                    pagelist.Append(_template.Replace("[pgid]" , i.ToString()).Replace("[pgtitle]" , System.Net.WebUtility.HtmlEncode(kvp.Key)).Replace("[pacctok]" , System.Net.WebUtility.HtmlEncode(kvp.Value)));
                     i++;
                 }
                 pageMode = "selectpage";
@@ -66,7 +66,7 @@ namespace VideojeetApp
             // 'pagelist'.
             if (pageMode == "selectpage")
             {
-                content.Document.GetElementById("pagelist").InnerHtml = tmp.ToString();
+                content.Document.GetElementById("pagelist").InnerHtml = pagelist.ToString();
             }
         }
 

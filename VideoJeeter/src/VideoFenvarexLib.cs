@@ -156,7 +156,7 @@ namespace VideoJeeter
                 LastSearchOn = BEGIN_DATE;
                 NextSearchOn = BEGIN_DATE;
                 Disqualify = false;
-                FBAppSecret = "";
+                FBAppID = "";
                 FBAppSecret = "";
                 FBPageAccessToken = "";
                 FBPageID = "";
